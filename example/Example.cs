@@ -3,8 +3,8 @@
 var script = File.ReadAllText(args[0]);
 int seed = int.Parse(args[1]);
 var scriptArgs = new Godot.Collections.Dictionary();
-foreach (var pair in args[2..])
-    scriptArgs[pair.Split('=')[0]] = pair.Split('=', 2)[1];
+foreach (var nameValue in args[2..].Select(pair => pair.Split('=', 2)))
+    scriptArgs[nameValue[0]] = nameValue[1];
 var wrapper = new Markov2DWrapper();
 try
 {
